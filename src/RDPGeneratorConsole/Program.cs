@@ -892,7 +892,7 @@ namespace RDPGeneratorConsole
             {
                 string strLogOutput = 
                   "A ConfigurationErrorsException occurred while " +
-                  "creating Config file : " + e.Message;       
+                  "creating Config file : " + e.Message + ".\n";       
                 Logger.OutputLog(in strCurrentMethod, in strLogOutput);
                 for (Exception inner = e.InnerException;
                      inner != null; inner = inner.InnerException)
@@ -908,7 +908,7 @@ namespace RDPGeneratorConsole
             {
                 string strLogOutput = 
                   "An Exception occurred while " +
-                  "creating Config file : " + e.Message;       
+                  "creating Config file : " + e.Message + ".\n";       
                 Logger.OutputLog(in strCurrentMethod, in strLogOutput);
                 for (Exception inner = e.InnerException;
                      inner != null; inner = inner.InnerException)
@@ -930,7 +930,7 @@ namespace RDPGeneratorConsole
             {
                 string strLogOutput = 
                   "A ConfigurationErrorsException occurred while reading " +
-                  "Config file : " + e.Message;       
+                  "Config file : " + e.Message + ".\n";       
                 Logger.OutputLog(in strCurrentMethod, in strLogOutput);
                 for (Exception inner = e.InnerException;
                      inner != null; inner = inner.InnerException)
@@ -946,7 +946,7 @@ namespace RDPGeneratorConsole
             {
                 string strLogOutput = 
                   "An Exception occurred while reading " +
-                  "Config file : " + e.Message;       
+                  "Config file : " + e.Message + ".\n";       
                 Logger.OutputLog(in strCurrentMethod, in strLogOutput);
                 for (Exception inner = e.InnerException;
                      inner != null; inner = inner.InnerException)
