@@ -284,10 +284,6 @@ namespace RDPGeneratorConsole
                     = (codeGeneratorTypesSection)ConfigurationManager.
                     GetSection("codeGeneratorTypesSection");
 
-                int CODEGEN_COUNT =
-                          codeGeneratorTypesSectionObj.codeGeneratorTypes.
-                          Count;
-                int loc = 0;
                 foreach (codeGeneratorTypesSection.codeGeneratorTypeElement 
                          x in codeGeneratorTypesSectionObj.codeGeneratorTypes)
                 {
@@ -317,17 +313,15 @@ namespace RDPGeneratorConsole
                             // same generator.
                             int index = generatorNamesArray.Length;
                             Array.Resize(ref generatorNamesArray, index + 1);
-                            
-                            int index2 = generatorTypeNameArray.Length;
                             Array.Resize(ref generatorTypeNameArray, 
-                                            index2 + 1);
+                                            index + 1);
 
                             // The classname, not the name, is written as the codeGenerator name.
                             // The same classname is later used as the XML tag looked up in the
                             // template. The template must therefore contain an element with
                             // exactly that tag for every selected generator.
                             generatorNamesArray[index] = x.classname;
-                            generatorTypeNameArray[index2] = x.type;                         
+                            generatorTypeNameArray[index] = x.type;                         
                         }
                     }
                 }
@@ -336,7 +330,7 @@ namespace RDPGeneratorConsole
             {
                 // Every failure in this block is wrapped in one ConfigurationErrorsException with
                 // the cause as the inner exception. That includes a missing section, where the
-                // cast yields null and the Count access throws.
+                // cast yields null and the foreach throws.
                 throw new ConfigurationErrorsException(
                     "An exception occurred while reading section " +
                     "codeGeneratorTypesSection from local App.config.", 
