@@ -540,19 +540,9 @@ namespace RDPGeneratorConsole
                 
                 // The cast only succeeds if the generated file declares
                 // masterCodeGeneratorSettings with this section class as its handler.
-                ConfigurationSection defaultSection = 
-                    config.Sections["masterCodeGeneratorSettings"];
                 masterCodeGeneratorSettingsSection section =
-                    (masterCodeGeneratorSettingsSection)defaultSection;
-
-                int masterCodeGeneratorsCount
-                    = section.masterCodeGenerators.Count;
-                int index = 0;
-                masterCodeGeneratorSettingsSection.masterCodeGeneratorElement[]
-                    masterCodeGeneratorElementsArray
-                        = 
-                        new masterCodeGeneratorSettingsSection
-                            .masterCodeGeneratorElement[masterCodeGeneratorsCount];
+                    (masterCodeGeneratorSettingsSection)
+                    config.Sections["masterCodeGeneratorSettings"];
 
                 // Processes MasterCodeGenerators.
                 foreach (masterCodeGeneratorSettingsSection.masterCodeGeneratorElement x
@@ -576,7 +566,6 @@ namespace RDPGeneratorConsole
                     }
                     else
                     {    
-                        masterCodeGeneratorElementsArray[index++] = x;
                         int idx = m_masterCodeGeneratorItems.Length;
                         Array.Resize(ref m_masterCodeGeneratorItems,
                             idx + 1);
@@ -585,7 +574,7 @@ namespace RDPGeneratorConsole
                         m_masterCodeGeneratorItems[idx].strName
                                                       = x.name;
                         m_masterCodeGeneratorItems[idx].type
-                          = Type.GetType(x.type);
+                          = masterCodeGenType;
                     }
                 }
 
@@ -614,14 +603,12 @@ namespace RDPGeneratorConsole
                 // constructor taking three strings in this order: the generated config path, the
                 // element name, and the CFG path. Any other signature makes CreateInstance throw,
                 // and Main then stops before any task starts.
-                IMasterCodeGenerator masterCodeGenObj =
+                x.masterCodeGenerator =
                     (IMasterCodeGenerator)Activator.
                     CreateInstance(x.type, 
                         new Object[] {m_strConfigFileLocation,
                         x.strName,
                         strCFGFilepath});
-                x.masterCodeGenerator
-                    = masterCodeGenObj;
       
                 // Reserve a task slot for processing.
                 int idx = m_tasks.Length;
