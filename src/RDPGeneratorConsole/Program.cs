@@ -960,17 +960,17 @@ namespace RDPGeneratorConsole
                 for (Exception inner = e.InnerException;
                      inner != null; inner = inner.InnerException)
                 {
-                    string strLogOutput3 = 
+                    string strLogOutput2 = 
                         "Inner Exception : " + inner.Message + ".\n";  
                     Logger.OutputLog(in strCurrentMethod, 
-                                                in strLogOutput3);
+                                                in strLogOutput2);
                 }
                 return;
             }
 
-            string strLogOutput4 = "MasterCodeGenerators "
+            string strLogOutputCreated = "MasterCodeGenerators "
 				               + "successfully created.\n";       
-            Logger.OutputLog(in strCurrentMethod, in strLogOutput4);
+            Logger.OutputLog(in strCurrentMethod, in strLogOutputCreated);
 
             // Step 4 : Call Master Code Generators.
             m_tasks = new Task[m_masterCodeGeneratorItems.Count()];
